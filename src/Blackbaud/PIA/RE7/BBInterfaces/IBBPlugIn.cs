@@ -8,7 +8,7 @@ namespace Blackbaud.PIA.RE7.BBInterfaces
     /// This is a local type-equivalent copy of the shell interface. The GUID and DispIds must match
     /// the registered type library exactly, or calls will dispatch to the wrong members.
     /// </summary>
-    [ComImport, Guid("DFDC6170-3564-11D3-9064-00C04F75D3B8"), TypeIdentifier]
+    [ComImport, Guid("DFDC6170-3564-11D3-9064-00C04F75D3B8")]
     public interface IBBPlugIn
     {
         /// <summary>

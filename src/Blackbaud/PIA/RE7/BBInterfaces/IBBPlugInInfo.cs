@@ -9,7 +9,7 @@ namespace Blackbaud.PIA.RE7.BBInterfaces
     /// The GUID and DispIds here must match the shell's type library for late-bound calls to
     /// resolve.
     /// </summary>
-    [ComImport, Guid("B7C3579E-F69C-11D3-BE01-00C04F20D2DD"), TypeIdentifier]
+    [ComImport, Guid("B7C3579E-F69C-11D3-BE01-00C04F20D2DD")]
     public interface IBBPlugInInfo
     {
         [DispId(0x60060000)]

@@ -6,7 +6,7 @@ namespace Blackbaud.PIA.RE7.BBInterfaces
     /// Only the SessionContext member is declared. Its DispId must match the shell's own
     /// definition.
     /// </summary>
-    [ComImport, Guid("659ADB4F-33CA-11D3-9062-00C04F75D3B8"), TypeIdentifier]
+    [ComImport, Guid("659ADB4F-33CA-11D3-9062-00C04F75D3B8")]
     public interface IBBShellHost
     {
         IBBSessionContext SessionContext

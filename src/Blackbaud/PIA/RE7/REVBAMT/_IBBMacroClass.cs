@@ -6,7 +6,7 @@ namespace Blackbaud.PIA.RE7.REVBAMT
     /// The GUID and DispIds must match the application's macro interface so its calls reach these
     /// members.
     /// </summary>
-    [ComImport, TypeIdentifier, Guid("F89DE7F5-D3CB-11D5-A70C-00B0D029A7D3")]
+    [ComImport, Guid("F89DE7F5-D3CB-11D5-A70C-00B0D029A7D3")]
     public interface _IBBMacroClass
     {
         /// <summary>
