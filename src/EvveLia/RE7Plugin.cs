@@ -252,10 +252,9 @@ namespace EvveLia
                         var assemblyName = AssemblyName.GetAssemblyName(assemblyPath);
                         foundVersionPaths[assemblyPath] = assemblyName.Version;
                     }
-                    catch (FileLoadException)
+                    catch (Exception e) when (e is FileLoadException || e is BadImageFormatException)
                     {
-                        //We should never really hit this, because we just checked if the file exists.
-                        //If we do, we're probably on a file with zero bytes so do nothing, we don't care
+                        //The file exists but is no readable assembly (a file with zero bytes, say): skip it.
                     }
             }
 
