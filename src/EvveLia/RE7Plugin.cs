@@ -204,6 +204,7 @@ namespace EvveLia
         private const string pluginUiAssembly = "\\TorbeRaRE7Plugin.dll";
         private const string pluginTypeName = "TorbeRaRE7Plugin.PluginMain";
         private Dictionary<string, Version> foundVersionPaths;
+        private static ResolveEventHandler resolver;
        
         internal PluginLoader()
         {
@@ -268,9 +269,10 @@ namespace EvveLia
             var assemblyPath = GetLatestVersionAssemblyPath();
             var assembly = Assembly.LoadFrom(assemblyPath);
 
-            // The resolver is attached on every load and never detached, so repeated loads add
-            // duplicate handlers.
-            AppDomain.CurrentDomain.AssemblyResolve += ResolveAssembly;
+            // The resolver an earlier load attached is detached first, so only this loader's stays.
+            AppDomain.CurrentDomain.AssemblyResolve -= resolver;
+            resolver = ResolveAssembly;
+            AppDomain.CurrentDomain.AssemblyResolve += resolver;
             var pluginClassType = assembly.GetType(pluginTypeName);            
             var iPlugin = (IPlugin) Activator.CreateInstance(pluginClassType);
 
