@@ -88,9 +88,7 @@ namespace EvveLia
             resolver = ResolveAssembly;
             AppDomain.CurrentDomain.AssemblyResolve += resolver;
             var pluginClassType = assembly.GetType(pluginTypeName);            
-            var iPlugin = (IPlugin) Activator.CreateInstance(pluginClassType);
-
-            return iPlugin;
+            return (IPlugin) Activator.CreateInstance(pluginClassType);
         }
 
         /// <summary>
